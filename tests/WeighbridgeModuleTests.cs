@@ -74,7 +74,7 @@ namespace Zalvotia.Ics.Weighbridge.Tests
         }
 
         [Fact]
-        public void FeatureDefinition_MakesEnableModuleAnOffByDefaultToggle()
+        public void FeatureDefinition_DefinesEnableModuleOffByDefault()
         {
             var group = Assert.Single(Get<FeatureDefinitionManager>().Groups);
             var feature = Assert.Single(group.Features);
