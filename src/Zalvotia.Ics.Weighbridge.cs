@@ -216,16 +216,16 @@ namespace Zalvotia.Ics.Weighbridge.Permissions
         {
             // PostDefine runs after every provider's Define, so the group and all its permissions
             // exist here; calling GetGroup in Define would depend on provider order.
-            var wGroup = context.GetGroup(WeighbridgePermissions.GroupName);
+            var weighbridgeGroup = context.GetGroup(WeighbridgePermissions.GroupName);
             // One checker instance is shared by every permission in the group; it holds only the
             // feature name, so sharing it is stateless.
-            var eache = new WeighbridgeEnableSimpleStateChecker(WeighbridgeFeatures.EnableModule);
+            var enableChecker = new WeighbridgeEnableSimpleStateChecker(WeighbridgeFeatures.EnableModule);
             // GetPermissionsWithChildren walks the whole tree, so child permissions such as Create
             // or Delete get the checker too; a permission added later under this group is gated
             // without extra code.
-            foreach (PermissionDefinition define in wGroup.GetPermissionsWithChildren())
+            foreach (PermissionDefinition permission in weighbridgeGroup.GetPermissionsWithChildren())
             {
-                define.StateCheckers.Add(eache);
+                permission.StateCheckers.Add(enableChecker);
             }
 
         }
